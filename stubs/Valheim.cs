@@ -380,15 +380,9 @@ public class Terminal
     {
         public ConsoleCommand(string command, string description, Action<ConsoleEventArgs> action)
         {
-            Command = command;
-            Description = description;
             Action = action;
             Commands[command] = this;
         }
-
-        public string Command { get; private set; }
-
-        public string Description { get; private set; }
 
         public Action<ConsoleEventArgs> Action { get; private set; }
     }
