@@ -132,6 +132,14 @@ namespace UnityEngine
 
         internal readonly List<Component> Components = new List<Component>();
 
+        /// <summary>
+        ///     The objects not destroyed and active, as the loaded world.
+        /// </summary>
+        internal static IEnumerable<GameObject> Active
+        {
+            get { return Live.Where(o => o.activeSelf); }
+        }
+
         public string name;
         public int layer;
 
@@ -281,7 +289,7 @@ namespace UnityEngine
 
         private static IEnumerable<Collider> Meeting(Vector3 position, float radius)
         {
-            return GameObject.Live.Where(o => o.activeSelf)
+            return GameObject.Active
                 .SelectMany(o => o.Components.OfType<SphereCollider>())
                 .Where(c => Vector3.Distance(position, c.transform.position) <= c.radius + radius);
         }

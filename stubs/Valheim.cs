@@ -19,7 +19,7 @@ public class Character : MonoBehaviour
     /// </summary>
     public static List<Character> GetAllCharacters()
     {
-        return GameObject.Live.Where(o => o.activeSelf).Select(o => o.GetComponent<Character>())
+        return GameObject.Active.Select(o => o.GetComponent<Character>())
             .Where(c => c != null).ToList();
     }
 
@@ -304,7 +304,7 @@ public class PrivateArea : MonoBehaviour
     /// </summary>
     public static bool CheckAccess(Vector3 point, float radius, bool flash, bool wardCheck)
     {
-        return !GameObject.Live.Where(o => o.activeSelf).Select(o => o.GetComponent<PrivateArea>())
+        return !GameObject.Active.Select(o => o.GetComponent<PrivateArea>())
             .Any(w => w != null && Vector3.Distance(point, w.transform.position) <= w.m_radius + radius);
     }
 }
