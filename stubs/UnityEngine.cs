@@ -121,6 +121,14 @@ namespace UnityEngine
                 Destroy(each);
             }
         }
+
+        /// <summary>
+        ///     The components of that type on active objects.
+        /// </summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return GameObject.Active.SelectMany(o => o.Components.OfType<T>()).ToArray();
+        }
     }
 
     public class GameObject : Object
@@ -188,14 +196,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() where T : Component
-        {
-            return gameObject.GetComponent<T>();
-        }
-
-        /// <summary>
-        ///     Objects here have no parents, so the search ends at the component's own object.
-        /// </summary>
-        public T GetComponentInParent<T>() where T : Component
         {
             return gameObject.GetComponent<T>();
         }
@@ -277,14 +277,6 @@ namespace UnityEngine
         public static bool CheckSphere(Vector3 position, float radius, int layerMask)
         {
             return Meeting(position, radius).Any(c => (layerMask & (1 << c.gameObject.layer)) != 0);
-        }
-
-        /// <summary>
-        ///     The colliders of active objects that meet the sphere, on any layer.
-        /// </summary>
-        public static Collider[] OverlapSphere(Vector3 position, float radius)
-        {
-            return Meeting(position, radius).ToArray();
         }
 
         private static IEnumerable<Collider> Meeting(Vector3 position, float radius)

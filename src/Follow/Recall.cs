@@ -136,10 +136,11 @@ namespace Heel.Follow
             bool holding = fighting && HeelConfig.HoldWhileFighting.Value;
             if (!Progress.Waiting(step) || holding)
             {
-                // Catching up, or holding while fighting, resets the clock and clears Queued. The
-                // entry can still sit in Ready, since Ready is not touched here.
+                // Catching up, or holding while fighting, resets the clock, clears Queued and takes
+                // the entry out of Ready, so it is not landed on a turn it no longer needs.
                 entry.WaitingSince = 0f;
                 entry.Queued = false;
+                Ready.Remove(entry);
                 return;
             }
 

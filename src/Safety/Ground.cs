@@ -62,34 +62,24 @@ namespace Heel.Safety
         }
 
         /// <summary>
-        /// A harmful Aoe whose radius, plus the margin, reaches the point. Only colliders near the point
-        /// are looked at, not every Aoe in the scene.
+        /// A harmful Aoe whose radius, plus the margin, reaches the point. Every loaded Aoe is looked at,
+        /// since a wide one reaches farther than its own collider.
         /// </summary>
         internal static bool InTrap(Vector3 point)
         {
             float margin = HeelConfig.TrapMargin.Value;
-            // Only colliders within the margin of the point are found, so a trap's own collider
-            // must come within that margin even when its radius is larger.
-            Collider[] hits = Physics.OverlapSphere(point, margin);
+            Aoe[] hits = Object.FindObjectsOfType<Aoe>();
             for (int i = 0; i < hits.Length; i++)
             {
-                if (hits[i] == null)
-                {
-                    continue;
-                }
-
-                // GetComponentInParent lets a child collider on the trap's object count as that
-                // Aoe.
-                Aoe aoe = hits[i].GetComponentInParent<Aoe>();
+                Aoe aoe = hits[i];
                 if (aoe == null)
                 {
                     continue;
                 }
 
                 bool reaches = Hazard.Harmful(aoe.m_hitCharacters, aoe.m_hitFriendly, Damage(aoe));
-                // Distance is measured to the Aoe's transform, not to the collider that was hit.
-                // For example, with radius 2 and margin 1.5, a point 3.4 m away reaches and one
-                // 3.6 m away does not.
+                // Distance is measured to the Aoe's transform. For example, with radius 2 and margin
+                // 1.5, a point 3.4 m away reaches and one 3.6 m away does not.
                 if (reaches && Hazard.Reaches(Vector3.Distance(point, aoe.transform.position), aoe.m_radius,
                     margin))
                 {
