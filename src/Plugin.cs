@@ -2,7 +2,6 @@ using BepInEx;
 using Heel.Commands;
 using Heel.Config;
 using Heel.Follow;
-using Heel.Safety;
 using Heel.Util;
 
 namespace Heel

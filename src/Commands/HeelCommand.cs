@@ -1,9 +1,6 @@
 namespace Heel.Commands
 {
-    using System;
     using System.Text;
-    using HarmonyLib;
-    using UnityEngine;
 
     /// <summary>
     ///     One console command. A mod that decides when to move your animals for you should say what

@@ -1,6 +1,5 @@
 namespace Heel.Config
 {
-    using HarmonyLib;
     using BepInEx.Configuration;
 
     /// <summary>

@@ -1,4 +1,3 @@
-using Heel.Safety;
 using UnityEngine;
 
 namespace Heel.Follow

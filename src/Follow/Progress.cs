@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace Heel.Follow
 {
     /// <summary>

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Heel.Config;
-using Heel.Safety;
 using Heel.Util;
-using HarmonyLib;
 using UnityEngine;
 
 namespace Heel.Follow

@@ -1,7 +1,5 @@
 namespace Heel.Follow
 {
-    using HarmonyLib;
-
     /// <summary>
     ///     The standings a follower can be in.
     /// </summary>

@@ -1,7 +1,3 @@
-using HarmonyLib;
-using Heel.Config;
-using UnityEngine;
-
 namespace Heel.Safety
 {
     /// <summary>

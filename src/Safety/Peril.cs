@@ -1,8 +1,5 @@
 namespace Heel.Safety
 {
-    using HarmonyLib;
-    using UnityEngine;
-
     /// <summary>
     ///     What can hurt a tame that is not following anybody.
     /// </summary>
