@@ -46,10 +46,10 @@ namespace Heel.Follow
         /// <summary>
         /// The floor's height plus the lift, x and z left as the candidate holds them.
         /// </summary>
-        internal static UnityEngine.Vector3 OnFloor(UnityEngine.Vector3 candidate, float floorHeight,
+        internal static Vector3 OnFloor(Vector3 candidate, float floorHeight,
             float lift)
         {
-            return new UnityEngine.Vector3(candidate.x, floorHeight + lift, candidate.z);
+            return new Vector3(candidate.x, floorHeight + lift, candidate.z);
         }
     }
 }

@@ -63,7 +63,7 @@ namespace Heel.Safety
             // The next sweep is scheduled before the scan, so a throw inside the scan still waits
             // a full interval before trying again.
             _nextSweep = now + SweepInterval;
-            System.Collections.Generic.List<Character> all = Character.GetAllCharacters();
+            List<Character> all = Character.GetAllCharacters();
             if (all == null)
             {
                 return;
