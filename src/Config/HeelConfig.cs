@@ -126,7 +126,7 @@ namespace Heel.Config
                 "game rather than a list of names, so modded traps count too - a trap already set to " +
                 "spare friendly targets is left alone, because it was never going to hurt them.");
             // Zero keeps the berth the same as the game's own point test.
-            TrapMargin = cfg.Bind("Minding", "TrapMargin", 1.5f,
+            TrapMargin = cfg.Bind("Minding", "TrapMargin", Safety.Hazard.Margin,
                 new ConfigDescription(
                     "How wide a berth to give a trap, in metres. The game's own fire test uses zero, " +
                     "which stops an animal standing IN something and not against it - and a lox is wider " +
